@@ -1,0 +1,9 @@
+using JetBrains.Annotations;
+
+using UnityEngine;
+
+namespace Assets.Packages.Utilities.Components
+{
+    [UsedImplicitly]
+    public class DummyBehaviour : MonoBehaviour {}
+}
