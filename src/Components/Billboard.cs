@@ -45,10 +45,9 @@ namespace Assets.Packages.Utilities.Components
         [UsedImplicitly]
         private void Update()
         {
-            // Camera.current is only set while a camera is rendering, so in Update it can be null
-            // and the method then returns early.
-            if (!FixedCam && Camera != Camera.current)
-                Camera = Camera.current;
+            // Without a main camera, the method returns early.
+            if (!FixedCam && Camera != Camera.main)
+                Camera = Camera.main;
 
             if (Camera == null)
                 return;

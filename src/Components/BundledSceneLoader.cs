@@ -185,9 +185,7 @@ namespace Assets.Packages.Utilities.Components
             Splash.StopIndefiniteLoadingAnimation();
             Splash.PrepareForLoading(Splash.ELoadingType.Limited);
 
-            // The URL puts "/" after the repository URL, which already ends in "/" by default, so
-            // it contains "//".
-            using (WWW downloader = WWW.LoadFromCacheOrDownload(string.Format("{0}/{1}", _bundlesRepositoryURL, bundleName), 0))
+            using (WWW downloader = WWW.LoadFromCacheOrDownload(string.Concat(_bundlesRepositoryURL, bundleName), 0))
             {
                 _downloading = true;
 

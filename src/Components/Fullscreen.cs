@@ -75,10 +75,11 @@ namespace Assets.Packages.Utilities.Components
 
             _target.SetActive(true);
 
-            // After this, _activity and _view still hold disposed objects, and later focus
-            // requests reuse them.
+            // Disposed objects are dropped, so later focus requests fetch them anew.
             _activity.Dispose();
             _view.Dispose();
+            _activity = null;
+            _view = null;
         }
 
         private void RunOnUIThread(System.Action action)

@@ -69,9 +69,6 @@ namespace Assets.Packages.Utilities.Components
             var t = 0f;
             var max = Application.isMobilePlatform ? Mobile : Desktop;
 
-            // The loop ends before t reaches FadeDuration, so the volume stops just below max; for
-            // example, at 2.5 s with 0.2 it ends near 0.19. With a duration of 0, the volume stays
-            // at 0.
             while (t < FadeDuration)
             {
                 _audioSource.volume = Mathf.Lerp(0, max, t / FadeDuration);
@@ -79,6 +76,9 @@ namespace Assets.Packages.Utilities.Components
                 yield return new WaitForEndOfFrame();
                 t += Time.deltaTime;
             }
+
+            // The fade ends at max, also with a duration of 0.
+            _audioSource.volume = max;
         }
         #endregion
     }

@@ -7,8 +7,7 @@ using UnityEngine;
 namespace Assets.Packages.Utilities.Extensions {
   public static class CameraExtension {
     /// <summary>
-    /// Planes are cached per camera once and never refreshed, so results go stale after that camera
-    /// moves or changes.
+    /// Planes are computed anew on each call, for the camera as it is now.
     /// </summary>
     private static Dictionary<Camera, Plane[]> _frustrumPlanes;
 
@@ -22,9 +21,7 @@ namespace Assets.Packages.Utilities.Extensions {
         _frustrumPlanes = new Dictionary<Camera, Plane[]>();
       }
 
-      if (!_frustrumPlanes.ContainsKey(cam)) {
-        _frustrumPlanes.Add(cam, GeometryUtility.CalculateFrustumPlanes(cam).ToArray());
-      }
+      _frustrumPlanes[cam] = GeometryUtility.CalculateFrustumPlanes(cam).ToArray();
 
       return horizontalFrustrumOnly
         ? _frustrumPlanes[cam].Take(2).All(p => p.GetSide(point))

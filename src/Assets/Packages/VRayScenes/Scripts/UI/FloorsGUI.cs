@@ -188,6 +188,10 @@ namespace Assets.Packages.VRayScenes.Scripts.UI
             // Only the button named after the loaded scene shows its pressed sprite; all others
             // show the disabled one.
             _floorsButtons.ForEach(b => b.image.sprite = b.name == _currentScene ? b.spriteState.pressedSprite : b.spriteState.disabledSprite);
+
+            Splash.FadeOut(_fadeDuration);
+            yield return new WaitForSeconds(_fadeDuration);
+            RaiseShouldFadeInEvent();
         }
     }
 }
