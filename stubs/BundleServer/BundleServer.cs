@@ -1,7 +1,7 @@
 // The replacement for the bundles repository that BundledSceneLoader talks to: it serves one
 // folder of "{id}_{N}_{platform}.bundle" files over HTTP on 127.0.0.1.
-//   GET .../last/{id}/{platform}  -> the highest N as plain text (404 when none)
-//   GET .../{name}.bundle         -> that file's bytes (404 when missing)
+//   GET /last/{id}/{platform}     -> the highest N as plain text (404 when none)
+//   GET /{name}.bundle            -> that file's bytes (404 when missing)
 //   any query holding forceTimeout -> the answer is held back for 10 seconds
 using System;
 using System.Globalization;
@@ -68,15 +68,15 @@ namespace BundleServer {
         if (url.Query.Contains("forceTimeout", StringComparison.Ordinal)) {
           await Task.Delay(TimeSpan.FromSeconds(10), _stop.Token);
         }
-        string[] parts = Uri.UnescapeDataString(url.AbsolutePath).Split('/', StringSplitOptions.RemoveEmptyEntries);
-        int n = parts.Length;
+        // Paths are taken from the root as they are: "//x.bundle" is not "/x.bundle".
+        string[] parts = Uri.UnescapeDataString(url.AbsolutePath).Substring(1).Split('/');
         byte[] body = null;
-        if (n >= 3 && parts[n - 3] == "last") {
-          int last = LastVersion(parts[n - 2], parts[n - 1]);
+        if (parts.Length == 3 && parts[0] == "last") {
+          int last = LastVersion(parts[1], parts[2]);
           if (last >= 0) body = Encoding.UTF8.GetBytes(last.ToString(CultureInfo.InvariantCulture));
           response.ContentType = "text/plain; charset=utf-8";
-        } else if (n >= 1 && parts[n - 1].EndsWith(".bundle", StringComparison.Ordinal)) {
-          string file = Path.Combine(_folder, Path.GetFileName(parts[n - 1]));
+        } else if (parts.Length == 1 && parts[0].EndsWith(".bundle", StringComparison.Ordinal)) {
+          string file = Path.Combine(_folder, Path.GetFileName(parts[0]));
           if (File.Exists(file)) body = await File.ReadAllBytesAsync(file);
           response.ContentType = "application/octet-stream";
         }

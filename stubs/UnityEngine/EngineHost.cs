@@ -54,7 +54,7 @@ namespace UnityEngine {
       Screen.sleepTimeout = SleepTimeout.SystemSetting;
       Cursor.visible = true;
       BuildScenes = new string[0];
-      SceneManager.active = default(Scene);
+      SceneManager.Reset();
       AndroidJavaObject.Reset();
       DataFolder = dataFolder ?? Directory.CreateTempSubdirectory("unity-host-").FullName;
       Directory.CreateDirectory(DataFolder);
@@ -414,6 +414,11 @@ namespace UnityEngine.SceneManagement {
     public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
     public static Scene GetActiveScene() => active;
+
+    internal static void Reset() {
+      active = default(Scene);
+      sceneLoaded = null;
+    }
 
     public static void LoadScene(int sceneBuildIndex) => LoadScene(EngineHost.BuildScenes[sceneBuildIndex]);
 
