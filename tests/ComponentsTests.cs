@@ -1,4 +1,5 @@
 using System.IO;
+using static System.IO.Directory;
 using System.Linq;
 using Assets.Packages.Utilities.Components;
 using UnityEngine;
@@ -9,20 +10,19 @@ using static Viewer.ViewerScenes;
 
 namespace Tests;
 
-public class Probe : MonoBehaviour {
-  public object[] S;
-  void OnPreRender() => S = ComponentsTests.Snap();
-}
-
 public class ComponentsTests : EngineTest {
+  public class Probe : MonoBehaviour {
+    public object[] S;
+    void OnPreRender() => S = Snap();
+  }
+
   static void Near(Vector3 a, Vector3 b) => Assert.True((a - b).magnitude < 1e-3f, $"{a} != {b}");
   static void Editor() => SetPlatform(RuntimePlatform.LinuxEditor, true);
   static Material Mat() => new Material(Shader.Find("Standard"));
-
   static Vector2 Off(Component c) => c.GetComponent<MeshRenderer>().material.GetTextureOffset("_MainTex");
 
   [Fact]
-  public void AnimationOffsetUVScrollsOwnMaterial() {
+  public void AnimationOffsetUVScrolls() {
     var m = Mat();
     m.SetTextureOffset("_MainTex", new Vector2(.1f, .2f));
     var u = Add<AnimationOffsetUV>("u", false, ("V", false), ("ScrollSpeed", .5f));
@@ -60,14 +60,14 @@ public class ComponentsTests : EngineTest {
     Frames(1);
     Near(Vector3.forward, b.transform.parent.forward);
     Near(Vector3.back, f.transform.parent.forward);
-    var errors = 0;
-    Application.LogCallback l = (m, s, t) => errors += t == LogType.Error ? 1 : 0;
+    var n = 0;
+    Application.LogCallback l = (m, s, t) => n += t == LogType.Error ? 1 : 0;
     Application.logMessageReceived += l;
     try { Add<Billboard>("e", true, ("FixedCam", true)); Frames(1); } finally { Application.logMessageReceived -= l; }
-    Assert.Equal(1, errors);
+    Assert.Equal(1, n);
   }
 
-  public static object[] Snap() => new object[] { fog, fogColor, fogDensity, fogStartDistance, fogEndDistance, fogMode,
+  static object[] Snap() => new object[] { fog, fogColor, fogDensity, fogStartDistance, fogEndDistance, fogMode,
     flareFadeSpeed, flareStrength, ambientLight, haloStrength, skybox };
 
   static void Globals(int k) {
@@ -77,7 +77,7 @@ public class ComponentsTests : EngineTest {
   }
 
   [Fact]
-  public void CameraRenderSettingsApplyWhileRendering() {
+  public void CameraRenderSettingsApply() {
     Editor();
     Globals(2);
     var own = Snap();
@@ -92,16 +92,15 @@ public class ComponentsTests : EngineTest {
   }
 
   [Fact]
-  public void DestroyOnPlayDestroysObjectOrTarget() {
+  public void DestroyOnPlayDestroys() {
     Assert.True(Add<DestroyOnPlay>("a").gameObject == null);
     var t = new GameObject("t");
     var d = Add<DestroyOnPlay>("b", true, ("Target", t));
-    Assert.True(t == null && d == null);
-    Assert.True(d.gameObject != null);
+    Assert.True(t == null && d == null && d.gameObject != null);
   }
 
   [Fact]
-  public void FadeAlongDistanceSetsAlpha() {
+  public void FadeAlongDistanceFades() {
     var t = new GameObject("t");
     var f = Add<FadeAlongDistance>("f", false, ("Target", t));
     var r = new GameObject("r").AddComponent<MeshRenderer>();
@@ -117,7 +116,7 @@ public class ComponentsTests : EngineTest {
   }
 
   [Fact]
-  public void FPSCounterDrawsAverage() {
+  public void FPSCounterDraws() {
     Assert.True(Add<FPSCounter>("b") == null);
     var c = Add<FPSCounter>("c", true, ("DisableForBuild", false), ("HistorySize", 3));
     Assert.True(Add<FPSCounter>("d", true, ("DisableForBuild", false)) == null);
@@ -133,27 +132,28 @@ public class ComponentsTests : EngineTest {
   }
 
   [Fact]
-  public void FullscreenAsksForImmersiveMode() {
+  public void FullscreenAsksAgain() {
     var t = new GameObject("t");
     t.SetActive(false);
     Add<Fullscreen>("f", true, ("_target", t));
     var v = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity")
       .Call<AndroidJavaObject>("getWindow").Call<AndroidJavaObject>("getDecorView");
     int Flags() => v.Call<int>("getSystemUiVisibility");
+    void Put(int f) => v.Call("setSystemUiVisibility", f);
     Assert.Equal(4098, Flags());
-    v.Call("setSystemUiVisibility", 2);
+    Put(2);
     Frames(5);
     Assert.False(t.activeSelf);
-    v.Call("setSystemUiVisibility", 4098);
+    Put(4098);
     Frames(3);
     Assert.True(t.activeSelf);
-    v.Call("setSystemUiVisibility", 0);
+    Put(0);
     Focus(true);
     Assert.Equal(4098, Flags());
   }
 
   [Fact]
-  public void HideCursorInBuildOnly() {
+  public void HideCursorInBuild() {
     Assert.True(Add<HideCursor>("b") == null);
     Assert.False(Cursor.visible);
     Cursor.visible = true;
@@ -163,13 +163,13 @@ public class ComponentsTests : EngineTest {
   }
 
   [Fact]
-  public void MusicFadesInLooped() {
+  public void MusicFadesIn() {
     var clip = AudioClip.Create("c", 100, 1, 100, false);
-    var m = Add<Music>("m", false, ("AudioClip", clip), ("FadeDuration", 1f));
-    var s = m.gameObject.AddComponent<AudioSource>();
-    m.gameObject.SetActive(true);
+    var g = Add<Music>("m", false, ("AudioClip", clip), ("FadeDuration", 1f)).gameObject;
+    var s = g.AddComponent<AudioSource>();
+    g.SetActive(true);
     Frames(2, .25f);
-    Assert.Same(s, m.gameObject.GetComponents<AudioSource>().Single());
+    Assert.Same(s, g.GetComponents<AudioSource>().Single());
     Assert.True(s.isPlaying && s.loop && s.clip == clip);
     Assert.Equal(.1f, s.volume, 4);
     Frames(3, .25f);
@@ -181,7 +181,7 @@ public class ComponentsTests : EngineTest {
   }
 
   [Fact]
-  public void RotateTurnsInItsSpace() {
+  public void RotateTurns() {
     var q = Quaternion.Euler(0, 90, 0);
     var turn = Quaternion.AngleAxis(90, Vector3.right);
     foreach (var w in new[] { Space.Self, Space.World }) {
@@ -193,20 +193,20 @@ public class ComponentsTests : EngineTest {
   }
 
   [Fact]
-  public void ScreenshotWritesJpegOfScreen() {
-    var cwd = Directory.GetCurrentDirectory();
-    var dir = Directory.CreateTempSubdirectory().FullName;
+  public void ScreenshotWritesJpeg() {
+    var cwd = GetCurrentDirectory();
+    var dir = CreateTempSubdirectory().FullName;
     try {
-      Directory.SetCurrentDirectory(dir);
+      SetCurrentDirectory(dir);
       SetScreen(16, 8, 96);
       for (var i = 0; i < 128; i++) ScreenPixels[i] = new Color(i / 128f, 0, 1);
       Add<Screenshot>("s");
       PressKey(KeyCode.Return);
       Frames(2);
-      Assert.Empty(Directory.GetFiles(dir));
+      Assert.Empty(GetFiles(dir));
       PressKey(KeyCode.Space);
       Frames(2);
-      var file = Directory.GetFiles(dir, "*.jpg").Single();
+      var file = GetFiles(dir, "*.jpg").Single();
       Assert.Matches(@"^\d\d\.\d\d\.\d\d\.jpg$", Path.GetFileName(file));
       var screen = new Texture2D(16, 8);
       screen.SetPixels(ScreenPixels);
@@ -214,8 +214,8 @@ public class ComponentsTests : EngineTest {
       Assert.True(bytes[0] == 0xFF && bytes[1] == 0xD8);
       Assert.Equal(screen.EncodeToJPG(100), bytes);
     } finally {
-      Directory.SetCurrentDirectory(cwd);
-      Directory.Delete(dir, true);
+      SetCurrentDirectory(cwd);
+      Delete(dir, true);
     }
   }
 
@@ -223,7 +223,7 @@ public class ComponentsTests : EngineTest {
     var go = new GameObject("q");
     go.SetActive(false);
     go.transform.parent = parent;
-    var c = go.AddComponent(typeof(Rotate).Assembly.GetType("Assets.Packages.Utilities.Components.ViewportQuad"));
+    var c = go.AddComponent(typeof(Rotate).Assembly.GetType(typeof(Rotate).Namespace + ".ViewportQuad"));
     foreach (var (k, v) in fields) c.Set(k, v);
     go.SetActive(true);
     return go.transform;
