@@ -16,7 +16,7 @@ public class ComponentsTests : EngineTest {
     void OnPreRender() => S = Snap();
   }
 
-  static void Near(Vector3 a, Vector3 b) => Assert.True((a - b).magnitude < 1e-3f, $"{a} != {b}");
+  static void Near(Vector3 a, Vector3 b) => Assert.True((a - b).magnitude < 1e-3f);
   static void Editor() => SetPlatform(RuntimePlatform.LinuxEditor, true);
   static Material Mat() => new Material(Shader.Find("Standard"));
   static Vector2 Off(Component c) => c.GetComponent<MeshRenderer>().material.GetTextureOffset("_MainTex");
@@ -141,9 +141,11 @@ public class ComponentsTests : EngineTest {
     int Flags() => v.Call<int>("getSystemUiVisibility");
     void Put(int f) => v.Call("setSystemUiVisibility", f);
     Assert.Equal(4098, Flags());
-    Put(2);
-    Frames(5);
-    Assert.False(t.activeSelf);
+    foreach (var f in new[] { 2, 4096 }) {
+      Put(f);
+      Frames(3);
+      Assert.False(t.activeSelf);
+    }
     Put(4098);
     Frames(3);
     Assert.True(t.activeSelf);
@@ -168,6 +170,7 @@ public class ComponentsTests : EngineTest {
     var g = Add<Music>("m", false, ("AudioClip", clip), ("FadeDuration", 1f)).gameObject;
     var s = g.AddComponent<AudioSource>();
     g.SetActive(true);
+    Assert.Equal(0, s.volume);
     Frames(2, .25f);
     Assert.Same(s, g.GetComponents<AudioSource>().Single());
     Assert.True(s.isPlaying && s.loop && s.clip == clip);
@@ -210,9 +213,9 @@ public class ComponentsTests : EngineTest {
       Assert.Matches(@"^\d\d\.\d\d\.\d\d\.jpg$", Path.GetFileName(file));
       var screen = new Texture2D(16, 8);
       screen.SetPixels(ScreenPixels);
-      var bytes = File.ReadAllBytes(file);
-      Assert.True(bytes[0] == 0xFF && bytes[1] == 0xD8);
-      Assert.Equal(screen.EncodeToJPG(100), bytes);
+      var b = File.ReadAllBytes(file);
+      Assert.True(b[0] == 0xFF && b[1] == 0xD8);
+      Assert.Equal(screen.EncodeToJPG(100), b);
     } finally {
       SetCurrentDirectory(cwd);
       Delete(dir, true);
@@ -231,14 +234,13 @@ public class ComponentsTests : EngineTest {
 
   [Fact]
   public void ViewportQuadFillsView() {
-    var cam = Cam("c", new Vector3(1, 2, 3));
-    cam.transform.localScale = Vector3.one * 2;
+    var c = Cam("c", new Vector3(1, 2, 3)).transform;
+    c.localScale = Vector3.one * 2;
     var p = new GameObject("p").transform;
     p.localScale = Vector3.one * 3;
-    var other = Cam("o", Vector3.zero);
     foreach (var (t, q, z, pos) in new[] {
-      (cam.transform, Quad(cam.transform, ("Z", .7f), ("FromNearClipPlane", true)), 1f, new Vector3(1, 2, 4)),
-      (p, Quad(p, ("Z", 990f), ("ReferenceCamera", other)), 10f, new Vector3(0, 0, 10)) }) {
+      (c, Quad(c, ("Z", .7f), ("FromNearClipPlane", true)), 1f, new Vector3(1, 2, 4)),
+      (p, Quad(p, ("Z", 990f), ("ReferenceCamera", Cam("o", Vector3.zero))), 10f, new Vector3(0, 0, 10)) }) {
       var h = 2 * Mathf.Tan(30 * Mathf.Deg2Rad) * z;
       Assert.Same(t, q.parent);
       Near(pos, q.position);
