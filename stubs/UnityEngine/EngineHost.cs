@@ -97,7 +97,6 @@ namespace UnityEngine {
 
     public static void Release() => PendingInput.Enqueue(() => {
       Input.held = false;
-      Input.up = true;
       FrameEvents.Add(new Event { type = EventType.MouseUp, mousePosition = Event.ToGUI(Input.mousePosition) });
     });
 
@@ -124,7 +123,7 @@ namespace UnityEngine {
     /// <summary>Runs one frame of the given length in seconds, as the player does.</summary>
     public static void Step(float deltaTime = 1 / 60f) {
       Time.frameCount++;
-      Time.deltaTime = deltaTime * Time.timeScale;
+      Time.deltaTime = deltaTime;
       Time.time += Time.deltaTime;
       if (PendingInput.TryDequeue(out var input)) input();
       if (Input.down) EventSystem.Deliver(Input.mousePosition);
@@ -156,7 +155,7 @@ namespace UnityEngine {
       FrameEvents.Clear();
 
       RunCoroutines(true);
-      Input.down = Input.up = false;
+      Input.down = false;
     }
 
     /// <summary>
@@ -277,7 +276,6 @@ namespace UnityEngine {
     public static float time { get; internal set; }
     public static float deltaTime { get; internal set; }
     public static int frameCount { get; internal set; }
-    public static float timeScale = 1;
   }
 
   public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
@@ -339,17 +337,16 @@ namespace UnityEngine {
   public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32 }
 
   public static class Input {
-    internal static bool held, down, up;
+    internal static bool held, down;
 
     public static Vector3 mousePosition { get; internal set; }
     public static Gyroscope gyro { get; } = new Gyroscope();
 
     public static bool GetMouseButton(int button) => button == 0 && held;
     public static bool GetMouseButtonDown(int button) => button == 0 && down;
-    public static bool GetMouseButtonUp(int button) => button == 0 && up;
 
     internal static void Reset() {
-      held = down = up = false;
+      held = down = false;
       mousePosition = Vector3.zero;
       gyro.enabled = false;
     }
@@ -394,7 +391,6 @@ namespace UnityEngine.Events {
   public class UnityEvent {
     private UnityAction _listeners;
     public void AddListener(UnityAction call) => _listeners += call;
-    public void RemoveListener(UnityAction call) => _listeners -= call;
     public void Invoke() => _listeners?.Invoke();
   }
 }
@@ -408,17 +404,10 @@ namespace UnityEngine.SceneManagement {
   public enum LoadSceneMode { Single, Additive }
 
   public static class SceneManager {
-    internal static Scene active;
-
     /// <summary>Where the host builds what a scene holds, as the scene file does in Unity.</summary>
     public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-    public static Scene GetActiveScene() => active;
-
-    internal static void Reset() {
-      active = default(Scene);
-      sceneLoaded = null;
-    }
+    internal static void Reset() => sceneLoaded = null;
 
     public static void LoadScene(int sceneBuildIndex) => LoadScene(EngineHost.BuildScenes[sceneBuildIndex]);
 
@@ -426,8 +415,8 @@ namespace UnityEngine.SceneManagement {
     public static void LoadScene(string sceneName) {
       foreach (var go in EngineHost.GameObjects.Where(g => g.transform.parent == null && !g.dontDestroyOnLoad).ToList())
         Object.Destroy(go);
-      active = new Scene { name = sceneName, buildIndex = Array.IndexOf(EngineHost.BuildScenes, sceneName) };
-      sceneLoaded?.Invoke(active, LoadSceneMode.Single);
+      var scene = new Scene { name = sceneName, buildIndex = Array.IndexOf(EngineHost.BuildScenes, sceneName) };
+      sceneLoaded?.Invoke(scene, LoadSceneMode.Single);
     }
   }
 }

@@ -83,11 +83,9 @@ namespace UnityEngine {
     public static Vector3 zero => new Vector3(0f, 0f, 0f);
     public static Vector3 one => new Vector3(1f, 1f, 1f);
     public static Vector3 up => new Vector3(0f, 1f, 0f);
-    public static Vector3 down => new Vector3(0f, -1f, 0f);
     public static Vector3 forward => new Vector3(0f, 0f, 1f);
     public static Vector3 back => new Vector3(0f, 0f, -1f);
     public static Vector3 right => new Vector3(1f, 0f, 0f);
-    public static Vector3 left => new Vector3(-1f, 0f, 0f);
 
     public float this[int index] {
       get {
@@ -125,15 +123,6 @@ namespace UnityEngine {
       new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 
     public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-
-    public static float Angle(Vector3 from, Vector3 to) {
-      double denominator = System.Math.Sqrt((double)from.sqrMagnitude * to.sqrMagnitude);
-      if (denominator < 1e-15) {
-        return 0f;
-      }
-      double cos = System.Math.Clamp(Dot(from, to) / denominator, -1.0, 1.0);
-      return (float)(System.Math.Acos(cos) * 180.0 / System.Math.PI);
-    }
 
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -337,17 +326,7 @@ namespace UnityEngine {
     }
 
     public static Color white => new Color(1f, 1f, 1f, 1f);
-    public static Color black => new Color(0f, 0f, 0f, 1f);
     public static Color clear => new Color(0f, 0f, 0f, 0f);
-    public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
-    public static Color red => new Color(1f, 0f, 0f, 1f);
-    public static Color green => new Color(0f, 1f, 0f, 1f);
-    public static Color blue => new Color(0f, 0f, 1f, 1f);
-
-    public static Color Lerp(Color a, Color b, float t) {
-      t = Mathf.Clamp01(t);
-      return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-    }
 
     public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
 
@@ -449,19 +428,13 @@ namespace UnityEngine {
       distance = d;
     }
 
-    public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(normal, point) + distance;
     public bool GetSide(Vector3 point) => Vector3.Dot(normal, point) + distance > 0f;
   }
 
   public static class Mathf {
-    public const float PI = (float)System.Math.PI;
     public const float Deg2Rad = (float)(System.Math.PI / 180.0);
-    public const float Rad2Deg = (float)(180.0 / System.Math.PI);
-    public static readonly float Epsilon = float.Epsilon;
 
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-
-    public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
 
     public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
     public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
@@ -469,35 +442,14 @@ namespace UnityEngine {
 
     public static int RoundToInt(float f) => (int)System.Math.Round(f);
     public static int FloorToInt(float f) => (int)System.Math.Floor(f);
-    public static int CeilToInt(float f) => (int)System.Math.Ceiling(f);
 
-    public static float Abs(float f) => System.Math.Abs(f);
-    public static int Abs(int value) => System.Math.Abs(value);
-    public static float Min(float a, float b) => a < b ? a : b;
-    public static int Min(int a, int b) => a < b ? a : b;
-    public static float Max(float a, float b) => a > b ? a : b;
-    public static int Max(int a, int b) => a > b ? a : b;
-
-    public static float Sin(float f) => (float)System.Math.Sin(f);
-    public static float Cos(float f) => (float)System.Math.Cos(f);
     public static float Tan(float f) => (float)System.Math.Tan(f);
-    public static float Atan2(float y, float x) => (float)System.Math.Atan2(y, x);
-    public static float Sqrt(float f) => (float)System.Math.Sqrt(f);
-    public static float Pow(float f, float p) => (float)System.Math.Pow(f, p);
-
-    public static bool Approximately(float a, float b) =>
-      Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), float.Epsilon * 8f);
   }
 
   public static class Random {
     private static System.Random Shared => System.Random.Shared;
 
-    public static float value => (float)Shared.NextDouble();
-
     public static int Range(int minInclusive, int maxExclusive) =>
       maxExclusive <= minInclusive ? minInclusive : Shared.Next(minInclusive, maxExclusive);
-
-    public static float Range(float minInclusive, float maxInclusive) =>
-      minInclusive + (maxInclusive - minInclusive) * value;
   }
 }

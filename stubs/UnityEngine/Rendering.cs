@@ -65,7 +65,6 @@ namespace UnityEngine {
     public Color GetPixel(int x, int y) => _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
     public void SetPixel(int x, int y, Color color) => _pixels[y * width + x] = color;
     public void SetPixels(Color[] colors) => colors.CopyTo(_pixels, 0);
-    public Color[] GetPixels() => (Color[])_pixels.Clone();
     public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) {}
 
     /// <summary>Reads the host's screen buffer.</summary>
@@ -167,12 +166,8 @@ namespace UnityEngine {
   }
 
   public sealed class AudioClip : Object {
-    public int samples { get; private set; }
-    public int channels { get; private set; }
-    public int frequency { get; private set; }
-
     public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-      new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+      new AudioClip { name = name };
   }
 
   public sealed class AudioSource : Behaviour {

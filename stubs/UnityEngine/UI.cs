@@ -20,7 +20,6 @@ namespace UnityEngine {
     public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
 
     public Vector2 offsetMin => anchoredPosition - Vector2.Scale(sizeDelta, pivot);
-    public Vector2 offsetMax => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot);
 
     public Rect rect {
       get {
@@ -162,7 +161,6 @@ namespace UnityEngine.UI {
   }
 
   public struct SpriteState {
-    public Sprite highlightedSprite { get; set; }
     public Sprite pressedSprite { get; set; }
     public Sprite disabledSprite { get; set; }
   }
