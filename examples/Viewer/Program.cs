@@ -30,9 +30,9 @@ namespace Viewer {
     }
 
     /// <summary>What the screen shows, in words: the images at least half opaque, by overlay.</summary>
-    private static string Shown() => "Showing " + string.Join(" | ", UnityEngine.Object.FindObjectsOfType<Graphic>()
+    private static string Shown() => "Showing " + (string.Join(" | ", UnityEngine.Object.FindObjectsOfType<Graphic>()
       .Where(g => g.color.a >= .5f).GroupBy(g => g.transform.root.name)
-      .Select(g => $"{g.Key}: {string.Join(", ", g.Select(x => x.name))}"));
+      .Select(g => $"{g.Key}: {string.Join(", ", g.Select(x => x.name))}")) is var shown && shown != "" ? shown : "nothing");
 
     private static void ReadInput() {
       for (string line; (line = Console.ReadLine()) != null;) {
