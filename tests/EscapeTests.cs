@@ -12,7 +12,7 @@ namespace Tests {
   public class EscapeTests : EngineTest {
     /// <summary>Starts the example as a user does, and types the lines once floor f1 is loaded.</summary>
     private static bool ViewerEndsOn(params string[] lines) {
-      var repository = Directory.CreateTempSubdirectory("bundles-").FullName;
+      var repository = Directory.CreateDirectory(Path.Combine(EngineHost.DataFolder, "repository")).FullName;
       File.WriteAllText(Path.Combine(repository, "viewer_1_Linux.bundle"), "placeholder");
       using (var server = Server.Start(repository, 0))
       using (var viewer = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Viewer.dll")}\" {server.Url}") {

@@ -9,10 +9,11 @@ using Server = BundleServer.BundleServer;
 
 namespace Tests {
   public class LoaderTests : EngineTest {
-    private readonly string _repository = Directory.CreateTempSubdirectory("bundles-").FullName;
+    private readonly string _repository;
     private GameObject _target;
 
     public LoaderTests() {
+      _repository = Directory.CreateDirectory(Path.Combine(EngineHost.DataFolder, "repository")).FullName;
       File.WriteAllBytes(Path.Combine(_repository, "viewer_1_Linux.bundle"), new byte[10]);
       File.WriteAllBytes(Path.Combine(_repository, "viewer_2_Linux.bundle"), new byte[4 << 20]);
     }
