@@ -105,19 +105,18 @@ namespace UnityEngine {
       Release();
     }
 
-    public static void Focus(bool focus) {
-      foreach (var b in LiveBehaviours()) b.SendMessage("OnApplicationFocus", focus);
-    }
+    public static void Focus(bool focus) => Send(GameObjects, "OnApplicationFocus", focus);
 
     #endregion
 
     #region Frames
 
-    private static List<MonoBehaviour> LiveBehaviours() =>
-      GameObjects.ToList().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
+    private static List<MonoBehaviour> Behaviours(IEnumerable<GameObject> objects) =>
+      objects.ToList().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
 
-    private static void Send(string message) {
-      foreach (var b in LiveBehaviours().Where(b => b.live)) b.SendMessage(message);
+    /// <summary>Sends a message to the live behaviours of these objects, as they are when it reaches each.</summary>
+    private static void Send(IEnumerable<GameObject> objects, string message, params object[] args) {
+      foreach (var b in Behaviours(objects).Where(b => b.live)) b.SendMessage(message, args);
     }
 
     /// <summary>Runs one frame of the given length in seconds, as the player does.</summary>
@@ -128,18 +127,18 @@ namespace UnityEngine {
       if (PendingInput.TryDequeue(out var input)) input();
       if (Input.down) EventSystem.Deliver(Input.mousePosition);
 
-      foreach (var b in LiveBehaviours().Where(b => b.live && !b.started)) {
+      foreach (var b in Behaviours(GameObjects).Where(b => b.live && !b.started)) {
         b.started = true;
         b.SendMessage("Start");
       }
-      Send("Update");
+      Send(GameObjects, "Update");
       RunCoroutines(false);
-      Send("LateUpdate");
+      Send(GameObjects, "LateUpdate");
 
       foreach (var cam in Object.FindObjectsOfType<Camera>().Where(c => c.live)) {
         Camera.current = cam;
-        foreach (var b in cam.gameObject.components.OfType<MonoBehaviour>().Where(b => b.live).ToList()) b.SendMessage("OnPreRender");
-        foreach (var b in cam.gameObject.components.OfType<MonoBehaviour>().Where(b => b.live).ToList()) b.SendMessage("OnPostRender");
+        Send(new[] { cam.gameObject }, "OnPreRender");
+        Send(new[] { cam.gameObject }, "OnPostRender");
         Camera.current = null;
       }
 
@@ -149,7 +148,7 @@ namespace UnityEngine {
       foreach (var e in FrameEvents.ToList()) {
         Event.current = e;
         GUI.color = Color.white;
-        Send("OnGUI");
+        Send(GameObjects, "OnGUI");
       }
       Event.current = null;
       FrameEvents.Clear();
