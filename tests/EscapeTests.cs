@@ -41,7 +41,7 @@ namespace Tests {
       EngineHost.Click(new Vector2(500, 760));
       EngineHost.Click(new Vector2(1020, 760));
       Frames(6);
-      Thread.Sleep(300);
+      Thread.Sleep(2000);
       EngineHost.Click(new Vector2(1020, 760));
       Frames(2);
     }

@@ -26,6 +26,11 @@ namespace Tests {
       Frames(6);
       Assert.Equal(1, image.color.a);
       Assert.Equal(.8f, Splash.FadeOut());
+      Frames(3);
+      Splash.Show();
+      Frames(2);
+      Assert.Equal(1, image.color.a);
+      Splash.FadeOut();
       Frames(9);
       Assert.Equal(0, image.color.a);
       Splash.Show();

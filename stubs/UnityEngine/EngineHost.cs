@@ -182,7 +182,7 @@ namespace UnityEngine {
     private static void RunCoroutines(bool endOfFrame) {
       foreach (var c in Coroutines.ToList()) {
         if (c.owner == null || !c.owner.gameObject.activeInHierarchy) c.done = true;
-        else if (c.IsReady(endOfFrame)) c.Advance();
+        else if (!c.done && c.IsReady(endOfFrame)) c.Advance();
       }
       Coroutines.RemoveAll(c => c.done);
     }
