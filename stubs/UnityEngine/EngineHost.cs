@@ -41,6 +41,7 @@ namespace UnityEngine {
       foreach (var go in GameObjects.Where(g => g.transform.parent == null).ToList()) Object.Destroy(go);
       GameObjects.Clear();
       Coroutines.Clear();
+      WWW.AbortAll();
       while (PendingInput.TryDequeue(out _)) {}
       FrameEvents.Clear();
       Drawn.Clear();

@@ -12,6 +12,7 @@ namespace UnityEngine {
   /// <summary>An HTTP GET started at construction, read in the background; yield it to wait for it.</summary>
   public class WWW : CustomYieldInstruction, IDisposable {
     private static readonly HttpClient Client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+    private static readonly Dictionary<WWW, Task> Live = new Dictionary<WWW, Task>();
 
     private readonly object _lock = new object();
     private readonly CancellationTokenSource _cancel = new CancellationTokenSource();
@@ -28,7 +29,20 @@ namespace UnityEngine {
 
     private WWW(string url, string cacheKey) {
       _url = url;
-      Task.Run(() => DownloadAsync(cacheKey));
+      lock (Live) Live[this] = Task.Run(() => DownloadAsync(cacheKey));
+    }
+
+    /// <summary>Ends the requests still running, so none of them writes into the next run's cache.</summary>
+    internal static void AbortAll() {
+      List<KeyValuePair<WWW, Task>> live;
+      lock (Live) {
+        live = new List<KeyValuePair<WWW, Task>>(Live);
+        Live.Clear();
+      }
+      foreach (var request in live) {
+        request.Key.Dispose();
+        request.Value.Wait(TimeSpan.FromSeconds(5));
+      }
     }
 
     // Completed at once from a cached file, with no network.
@@ -98,6 +112,8 @@ namespace UnityEngine {
         Finish(result, null);
       } catch (Exception e) {
         Finish(null, token.IsCancellationRequested ? "Aborted" : e.Message);
+      } finally {
+        lock (Live) Live.Remove(this);
       }
     }
 
