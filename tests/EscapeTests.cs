@@ -24,7 +24,8 @@ namespace Tests {
         foreach (var line in lines) viewer.StandardInput.WriteLine(line);
         var ended = viewer.WaitForExit(10000);
         if (!ended) viewer.Kill();
-        return ended;
+        // Quitting, not killing the process: the viewer ends as it would on its own.
+        return ended && viewer.ExitCode == 0;
       }
     }
 

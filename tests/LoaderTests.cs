@@ -61,6 +61,14 @@ namespace Tests {
       Load(url);
       Assert.True(EngineHost.Run(() => _target.activeSelf, 5));
       Assert.False(Downloaded);
+
+      // A portal's page in place of the version number counts as offline too.
+      Restart();
+      File.WriteAllText(Path.Combine(_repository, "portal.bundle"), "<html>Login</html>");
+      using (var server = Server.Start(_repository, 0)) {
+        Load(server.Url + "portal.bundle?");
+        Assert.True(EngineHost.Run(() => _target.activeSelf, 5));
+      }
     }
 
     [Fact]

@@ -129,8 +129,13 @@ namespace Assets.Packages.Utilities.Components
 
             int version;
 
-            if (_noConnection)
+            // The server reply must be a plain integer; any other text, such as a portal's login
+            // page, counts as no connection.
+            if (_noConnection || !int.TryParse(versionChecker.text, out version))
             {
+                _noConnection = true;
+                versionChecker.Dispose();
+
                 // Offline, the app falls back to the last version whose download was confirmed
                 // cached; if there is none, it shows an error and retries straight away with no
                 // delay.
@@ -145,8 +150,6 @@ namespace Assets.Packages.Utilities.Components
             }
             else
             {
-                // The server reply must be a plain integer; any other text throws here.
-                version = int.Parse(versionChecker.text);
                 versionChecker.Dispose();
             }
 

@@ -1,4 +1,4 @@
-using System.Diagnostics;
+using System.Threading;
 
 using JetBrains.Annotations;
 
@@ -89,7 +89,7 @@ namespace Assets.Packages.Utilities.Components
             {
                 // Every click starts its own timer, and whichever fires first after Delay seconds
                 // clears the count, so the clicks must come within about Delay of the first one.
-                if (++_exitClicks == ClicksCount)
+                if (Interlocked.Increment(ref _exitClicks) == ClicksCount)
                     Exit();
 
                 var timer =
@@ -99,12 +99,13 @@ namespace Assets.Packages.Utilities.Components
                         Enabled = true,
                         Interval = Delay * 1000f
                     };
-                // The timer fires on a thread-pool thread, not Unity's main thread.
+                // The timer fires on a thread-pool thread, not Unity's main thread, so the count is
+                // changed atomically on both sides.
                 timer.Elapsed +=
                     (sender, args) =>
                     {
                         ((System.IDisposable)sender).Dispose();
-                        _exitClicks = 0;
+                        Interlocked.Exchange(ref _exitClicks, 0);
                     };
                 timer.Start();
                 return;
@@ -122,8 +123,8 @@ namespace Assets.Packages.Utilities.Components
 
         private static void Exit()
         {
-            // Killing the process skips Unity's normal shutdown, including OnApplicationQuit.
-            Process.GetCurrentProcess().Kill();
+            // Quits through Unity's normal shutdown, so OnApplicationQuit and the like still run.
+            Application.Quit();
         }
 
         #endregion

@@ -18,7 +18,7 @@ namespace Assets.Packages.Utilities.Components
         [UsedImplicitly]
         public bool DisableForBuild = true;
 
-        [UsedImplicitly, Range(0, 1000)]
+        [UsedImplicitly, Range(1, 1000)]
         public int HistorySize = 300;
 
         [UsedImplicitly]
@@ -75,8 +75,7 @@ namespace Assets.Packages.Utilities.Components
         {
             _deltaTime = Time.deltaTime;
 
-            // The average updates only once the queue is full; until then it shows 0. With
-            // HistorySize 0, the queue grows forever and no average is ever shown.
+            // The average updates only once the queue is full; until then it shows 0.
             if (_history.Count == _historySize)
             {
                 _history.Dequeue();
