@@ -96,9 +96,9 @@ namespace Assets.Packages.Utilities.Components
 
         private static AndroidJavaObject GetCurrentView()
         {
-            using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-                using (AndroidJavaObject theActivity = activity.GetStatic<AndroidJavaObject>("currentActivity"))
-                    using (AndroidJavaObject window = theActivity.Call<AndroidJavaObject>("getWindow"))
+            using (var activityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+                using (AndroidJavaObject activity = activityClass.GetStatic<AndroidJavaObject>("currentActivity"))
+                    using (AndroidJavaObject window = activity.Call<AndroidJavaObject>("getWindow"))
                         return window.Call<AndroidJavaObject>("getDecorView");
         }
 
