@@ -39,7 +39,7 @@ namespace Assets.Packages.Utilities.Components
             _container.position = transform.position;
             _container.parent = transform.parent;
 
-            transform.parent = _container.transform;
+            transform.parent = _container;
         }
 
         [UsedImplicitly]

@@ -4,8 +4,6 @@ using JetBrains.Annotations;
 
 using UnityEngine;
 
-using Debug = UnityEngine.Debug;
-
 namespace Assets.Packages.Utilities.Components
 {
     /// <summary>

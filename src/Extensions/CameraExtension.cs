@@ -21,7 +21,7 @@ namespace Assets.Packages.Utilities.Extensions {
         _frustrumPlanes = new Dictionary<Camera, Plane[]>();
       }
 
-      _frustrumPlanes[cam] = GeometryUtility.CalculateFrustumPlanes(cam).ToArray();
+      _frustrumPlanes[cam] = GeometryUtility.CalculateFrustumPlanes(cam);
 
       return horizontalFrustrumOnly
         ? _frustrumPlanes[cam].Take(2).All(p => p.GetSide(point))
